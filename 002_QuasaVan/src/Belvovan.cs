@@ -832,18 +832,18 @@ namespace QuasaVan
 
             // The placeholder strings size each text's initial width for the layout. Positions are
             // recomputed each frame in DoUpdate.
-            screenText[(int)Texts.CLOCK] = new TextDrawer("00:00:00:00", 20.0, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
+            screenText[(int)Texts.CLOCK] = new TextDrawer("00:00:00:00", 20.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
                 Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
             cddX -= screenText[(int)Texts.CLOCK].TextWidth + CLOCK_X_MARGIN;
-            screenText[(int)Texts.CLOCKLABEL] = new TextDrawer("Time", 6.0, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
+            screenText[(int)Texts.CLOCKLABEL] = new TextDrawer("Time", 6.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
                 Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
             cddX -= screenText[(int)Texts.CLOCKLABEL].TextWidth + CLOCK_X_LABEL_MARGIN;
 
-            screenText[(int)Texts.BLOGPOST] = new TextDrawer("123456789", 20.0, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
+            screenText[(int)Texts.BLOGPOST] = new TextDrawer("123456789", 20.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
                 Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
 
             cddX -= screenText[(int)Texts.BLOGPOST].TextWidth + CLOCK_X_MARGIN;
-            screenText[(int)Texts.BLOGPOSTLABEL] = new TextDrawer("Blog posts", 6.0, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
+            screenText[(int)Texts.BLOGPOSTLABEL] = new TextDrawer("Blog posts", 6.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
                 Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
             screenText[(int)Texts.CLOCK].Visible = Properties.Settings.Default.ShowScreenText;
             screenText[(int)Texts.CLOCKLABEL].Visible = Properties.Settings.Default.ShowScreenText;
@@ -944,7 +944,7 @@ namespace QuasaVan
                             dataRecorder.WriteElementString("PostId", bp.PostId);
                             dataRecorder.WriteElementString("Lat", ((double)bp.Latitude).ToString(BelvovanUtil.numberFormatInfo));
                             dataRecorder.WriteElementString("Long", ((double)bp.Longitude).ToString(BelvovanUtil.numberFormatInfo));
-                            dataRecorder.WriteElementString("Language", bp.Language);
+                            dataRecorder.WriteElementString("LanguageCode", bp.Language);
                             dataRecorder.WriteEndElement();
                         }
                     }

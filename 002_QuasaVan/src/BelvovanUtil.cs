@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Tao.OpenGl;
-using Tao.OpenGl.Glu;
 using System.Drawing;
 using System.Diagnostics;
 using System.Threading;
@@ -10,7 +9,6 @@ using System.Net;
 using QuasaVan.Properties;
 using System.Xml;
 using System.IO;
-using Belvovan;
 
 namespace QuasaVan
 {
@@ -18,7 +16,7 @@ namespace QuasaVan
     class BelvovanUtil
     {
         // General static variables
-        public static GLUquadric quadric;
+        public static Glu.GLUquadric quadric;
         public static NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
 
         /// <summary>
@@ -181,8 +179,8 @@ namespace QuasaVan
                                         string actionURL = textReader.GetAttribute("url");
                                         string actionURLText = textReader.GetAttribute("urlText");
                                         string message = textReader.ReadString();
-                                        BelvovanMessageBox.setData(title, message, actionURL, actionURLText);
-                                        BelvovanMessageBox.animateShow();
+                                        Belvovan.BelvovanMessageBox.setData(title, message, actionURL, actionURLText);
+                                        Belvovan.BelvovanMessageBox.animateShow();
                                     }
 
                                 }

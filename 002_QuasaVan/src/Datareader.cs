@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Collections;
-using Belvovan;
 using System.Threading;
 using System.Net;
 using Org.Mentalis.Utilities;
-using ionic.utils.zip;
+using Ionic.Zip;
 using QuasaVan.Properties;
 using System.IO;
 

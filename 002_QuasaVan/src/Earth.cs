@@ -163,9 +163,9 @@ namespace QuasaVan
 
         public void drawEarthFromArray()
         {
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, BelvovanUtil.makeMaterial((float[])Settings.Default.earthTopAmbient, 1, 1));
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_DIFFUSE, BelvovanUtil.makeMaterial((float[])Settings.Default.earthTopDiffuse, 1, 1));
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_SPECULAR, BelvovanUtil.makeMaterial((float[])Settings.Default.earthTopSpecular, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, BelvovanUtil.makeMaterial(Settings.Default.earthTopAmbient, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_DIFFUSE, BelvovanUtil.makeMaterial(Settings.Default.earthTopDiffuse, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_SPECULAR, BelvovanUtil.makeMaterial(Settings.Default.earthTopSpecular, 1, 1));
             
             for (int i = 0; i < earthCylinderTop.Count; i++)
             {
@@ -180,9 +180,9 @@ namespace QuasaVan
                 Gl.glEnd();
             }
 
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, BelvovanUtil.makeMaterial((float[])Settings.Default.earthBottomAmbient, 1, 1));
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_DIFFUSE, BelvovanUtil.makeMaterial((float[])Settings.Default.earthBottomDiffuse, 1, 1));
-            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_SPECULAR, BelvovanUtil.makeMaterial((float[])Settings.Default.earthBottomSpecular, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, BelvovanUtil.makeMaterial(Settings.Default.earthBottomAmbient, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_DIFFUSE, BelvovanUtil.makeMaterial(Settings.Default.earthBottomDiffuse, 1, 1));
+            Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_SPECULAR, BelvovanUtil.makeMaterial(Settings.Default.earthBottomSpecular, 1, 1));
 
             for (int i = 0; i < earthCylinderBottom.Count; i++)
             {

@@ -84,7 +84,7 @@ namespace QuasaVan
                 WebClient Client = new WebClient();
                 Client.DownloadFile(s3url, Belvovan.dataFolder + "\\" + statFileName + ".zip");
 
-                ionic.utils.zip.ZipFile z = ionic.utils.zip.ZipFile.Read(Belvovan.dataFolder + "\\" + statFileName + ".zip");
+                Ionic.Zip.ZipFile z = Ionic.Zip.ZipFile.Read(Belvovan.dataFolder + "\\" + statFileName + ".zip");
                 File.Delete(Belvovan.dataFolder + "\\" + statFileName);
                 z.ExtractAll(Belvovan.dataFolder);
                 z.Dispose();

@@ -111,6 +111,15 @@ namespace QuasaVan
             generateText();
         }
 
+        /// <summary>
+        /// Creates a text drawer in the same virtual 3d space as the images, placed later with
+        /// setPosition(x, y, z).
+        /// </summary>
+        public TextDrawer(string text, float fontsize, string fontName, VAlign valign, HAlign halign, double rotateAngle, Color color)
+            : this(text, fontsize, fontName, valign, halign, rotateAngle, color, 0, 0, 0)
+        {
+        }
+
         private void generateText()
         {
             generateXYZ();
