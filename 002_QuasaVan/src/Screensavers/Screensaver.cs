@@ -113,24 +113,26 @@ namespace Screensavers
 			foreach (Window window in windows)
 			{
 				Form form = window.Form;
+				Control surface = window.Surface;
 				form.Text = TitleText;
 				form.TopMost = mode == ScreensaverMode.Normal;
+				form.KeyPreview = true;
 				form.KeyDown += (sender, e) => { if (KeyDown != null) KeyDown(sender, e); };
-				form.MouseDown += (sender, e) => raise(MouseDown, sender, e);
-				form.MouseUp += (sender, e) => raise(MouseUp, sender, e);
+				surface.MouseDown += (sender, e) => raise(MouseDown, sender, e);
+				surface.MouseUp += (sender, e) => raise(MouseUp, sender, e);
 				// A full screen window that appears under a still cursor gets a move event, which
 				// is no move of the user's.
-				form.MouseMove += (sender, e) =>
+				surface.MouseMove += (sender, e) =>
 				{
 					if (mode != ScreensaverMode.Normal || Cursor.Position != startCursor)
 						raise(MouseMove, sender, e);
 				};
-				form.MouseWheel += (sender, e) => raise(window == windows[0] ? MouseWheel : SecondaryMouse, sender, e);
+				surface.MouseWheel += (sender, e) => raise(window == windows[0] ? MouseWheel : SecondaryMouse, sender, e);
 				form.FormClosed += (sender, e) => Application.Exit();
 				form.Show();
 			}
 
-			deviceContext = User.GetDC(windows[0].Form.Handle);
+			deviceContext = User.GetDC(windows[0].Surface.Handle);
 			Gdi.PIXELFORMATDESCRIPTOR pfd = new Gdi.PIXELFORMATDESCRIPTOR();
 			pfd.nSize = (short)Marshal.SizeOf(pfd);
 			pfd.nVersion = 1;
@@ -185,9 +187,13 @@ namespace Screensavers
 				handler(sender, e);
 		}
 
+		/// <summary>
+		/// A form and the surface that fills it, on which the frames are drawn and the mouse is read.
+		/// </summary>
 		public class Window
 		{
 			private Form form;
+			private Control surface = new Surface();
 			private Graphics graphics;
 
 			/// <summary>
@@ -196,6 +202,7 @@ namespace Screensavers
 			public Window(Form form, Rectangle bounds)
 			{
 				this.form = form;
+				form.Controls.Add(surface);
 				if (!bounds.IsEmpty)
 				{
 					form.FormBorderStyle = FormBorderStyle.None;
@@ -210,14 +217,29 @@ namespace Screensavers
 				get { return form; }
 			}
 
+			public Control Surface
+			{
+				get { return surface; }
+			}
+
 			public Graphics Graphics
 			{
 				get
 				{
 					if (graphics == null)
-						graphics = form.CreateGraphics();
+						graphics = surface.CreateGraphics();
 					return graphics;
 				}
+			}
+		}
+
+		private class Surface : Control
+		{
+			public Surface()
+			{
+				Dock = DockStyle.Fill;
+				// OpenGL draws every frame; the surface paints no background over it.
+				SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.Opaque | ControlStyles.UserPaint, true);
 			}
 		}
 
@@ -228,8 +250,6 @@ namespace Screensavers
 			public ScreensaverForm(IntPtr parent)
 			{
 				this.parent = parent;
-				// OpenGL draws every frame; the form paints no background over it.
-				SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.Opaque | ControlStyles.UserPaint, true);
 			}
 
 			protected override CreateParams CreateParams
