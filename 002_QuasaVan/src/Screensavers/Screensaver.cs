@@ -120,11 +120,11 @@ namespace Screensavers
 				form.KeyDown += (sender, e) => { if (KeyDown != null) KeyDown(sender, e); };
 				surface.MouseDown += (sender, e) => raise(MouseDown, sender, e);
 				surface.MouseUp += (sender, e) => raise(MouseUp, sender, e);
-				// A full screen window that appears under a still cursor gets a move event, which
-				// is no move of the user's.
+				// A full screen or preview window that appears under a still cursor gets a move
+				// event, which is no move of the user's.
 				surface.MouseMove += (sender, e) =>
 				{
-					if (mode != ScreensaverMode.Normal || Cursor.Position != startCursor)
+					if (mode == ScreensaverMode.Windowed || Cursor.Position != startCursor)
 						raise(MouseMove, sender, e);
 				};
 				surface.MouseWheel += (sender, e) => raise(window == windows[0] ? MouseWheel : SecondaryMouse, sender, e);
