@@ -1,0 +1,102 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace QuasaVan.Tests
+{
+    public class DataTests
+    {
+        [Fact]
+        public void PostsFromTheProviderReachTheGlobeAndRingAndAreReadBackFromState()
+        {
+            Process provider = Harness.Provider(Harness.Feed(Harness.ThreePosts), 2);
+            string home = Harness.NewFolder();
+            try
+            {
+                Process run = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
+                string window = Harness.Window(run);
+                Thread.Sleep(12000);
+                Harness.Keys(window, "Escape");
+                Harness.AssertEnds(run);
+            }
+            finally
+            {
+                Harness.Stop(provider);
+            }
+            object[] state = Harness.State(home);
+            Assert.Equal(new[] { "Brazil", "Sweden", "United States" }, Harness.RingNames(home));
+            // The post without a place feeds the ring but puts no bar on the globe.
+            Assert.Equal(2, ((int[])((object[])state[0])[0]).Length);
+            Assert.True((int)state[2] >= 3);
+
+            // With the provider gone and its dump removed, only state.tws can bring them back.
+            File.Delete(Path.Combine(Harness.DataFolder(home), "blogupdates.xml"));
+            Process again = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
+            Harness.Keys(Harness.Window(again), "Escape");
+            Harness.AssertEnds(again);
+            Assert.Equal(new[] { "Brazil", "Sweden", "United States" }, Harness.RingNames(home));
+        }
+
+        [Fact]
+        public void InfoFromTheProviderFillsTheInfoBox()
+        {
+            Process provider = Harness.Provider(Harness.Feed(Harness.ThreePosts), 60);
+            try
+            {
+                Belvovan.userID = "test";
+                InfoBox box = new InfoBox(200, InfoBox.VAlign.Top, InfoBox.HAlign.Right);
+                box.setData("stockholm", "Midsummer in Stockholm", 59.33, 18.07, null);
+                double titleAndPlace = box.Height;
+                for (int i = 0; i < 50 && box.Height == titleAndPlace; i++)
+                    Thread.Sleep(200);
+                // Summary, blog name, country and city rows were added.
+                Assert.True(box.Height > titleAndPlace + 40);
+            }
+            finally
+            {
+                Harness.Stop(provider);
+            }
+        }
+
+        [Fact]
+        public void AProviderThatRefusesGivesNoAddress()
+        {
+            Process provider = Harness.Provider(Harness.Feed(), 60);
+            try
+            {
+                Belvovan.userID = "";
+                Assert.Null(BelvovanUtil.fetchS3Url("dataurl"));
+                Belvovan.userID = "test";
+                Assert.Equal("http://localhost:8642/data.zip", BelvovanUtil.fetchS3Url("dataurl"));
+            }
+            finally
+            {
+                Harness.Stop(provider);
+            }
+        }
+
+        [Fact]
+        public void CountryCodesNameTheirCountriesAndUnknownCodesStandForThemselves()
+        {
+            Country country = new Country();
+            Assert.Equal("Sweden", country.getNiceCountryName("se"));
+            Assert.Equal("British Virgin Islands", country.getNiceCountryName("vg"));
+            Assert.Equal("xx", country.getNiceCountryName("xx"));
+            Assert.Null(country.getNiceCountryName(null));
+        }
+
+        [Fact]
+        public void EveryPlaceFindsANearbyDiscAndNoPlaceFindsNone()
+        {
+            new Earth();
+            double?[] stockholm = Earth.findNearestDisc(59.33, 18.07);
+            Assert.InRange((double)stockholm[0], 57.33, 61.33);
+            Assert.InRange(BelvovanUtil.normAMinus180To180((double)stockholm[1]), 16.07, 20.07);
+            Assert.True(Earth.discIndexToIndex((int)stockholm[2]) >= 0);
+            Assert.Equal(new double?[] { null, null, -1 }, Earth.findNearestDisc(null, 18.07));
+        }
+    }
+}

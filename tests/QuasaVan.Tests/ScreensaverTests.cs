@@ -1,0 +1,48 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using Xunit;
+
+namespace QuasaVan.Tests
+{
+    public class ScreensaverTests
+    {
+        [Fact]
+        public void WindowedStartSavesSettingsAndStateOnEscapeAndReadsThemBack()
+        {
+            string home = Harness.NewFolder();
+            Process first = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
+            Harness.Keys(Harness.Window(first), "KP_Add", "KP_Add", "KP_Add", "e", "Escape");
+            Harness.AssertEnds(first);
+            Assert.True(File.Exists(Path.Combine(Harness.DataFolder(home), "state.tws")));
+            Assert.Equal(-14.4f, float.Parse(Harness.UserSetting(home, "Zoom"), CultureInfo.InvariantCulture), 3);
+            Assert.Equal("False", Harness.UserSetting(home, "ShowEarth"));
+
+            // The second start changes nothing, so what it saves is what it read.
+            Process second = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
+            Harness.Keys(Harness.Window(second), "Escape");
+            Harness.AssertEnds(second);
+            Assert.Equal(-14.4f, float.Parse(Harness.UserSetting(home, "Zoom"), CultureInfo.InvariantCulture), 3);
+            Assert.Equal("False", Harness.UserSetting(home, "ShowEarth"));
+        }
+
+        [Fact]
+        public void ScreensaverRunsOnceAndEndsOnAKey()
+        {
+            string bin = Harness.CopyOfBin();
+            string scr = Path.Combine(bin, "Belvovan Screensaver.scr");
+            File.Copy(Path.Combine(bin, Harness.Screensaver), scr, true);
+            File.Copy(Path.Combine(bin, Harness.Screensaver + ".config"), scr + ".config", true);
+            string home = Harness.NewFolder();
+
+            Process first = Harness.Start(scr, "/s", home);
+            string window = Harness.Window(first);
+            Process second = Harness.Start(scr, "/s", home);
+            Harness.AssertEnds(second);
+            Assert.False(first.HasExited);
+
+            Harness.Keys(window, "x");
+            Harness.AssertEnds(first);
+        }
+    }
+}
