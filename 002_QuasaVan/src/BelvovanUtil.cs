@@ -130,7 +130,11 @@ namespace QuasaVan
         {
             try
             {
-                Process.Start((string)url);
+                // Mono on Linux hands a URL to no browser itself; xdg-open does.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", "\"" + url + "\"");
+                else
+                    Process.Start((string)url);
             }
             catch (Exception)
             { // someone messed upp the registry. Whatever..
