@@ -16,11 +16,7 @@ namespace QuasaVan.Tests
             string home = Harness.NewFolder();
             try
             {
-                Process run = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
-                string window = Harness.Window(run);
-                Thread.Sleep(12000);
-                Harness.Keys(window, "Escape");
-                Harness.AssertEnds(run);
+                Harness.RunWindowed(Harness.Bin, home, 12000);
             }
             finally
             {
@@ -34,9 +30,7 @@ namespace QuasaVan.Tests
 
             // With the provider gone and its dump removed, only state.tws can bring them back.
             File.Delete(Path.Combine(Harness.DataFolder(home), "blogupdates.xml"));
-            Process again = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
-            Harness.Keys(Harness.Window(again), "Escape");
-            Harness.AssertEnds(again);
+            Harness.RunWindowed(Harness.Bin, home, 0);
             Assert.Equal(new[] { "Brazil", "Sweden", "United States" }, Harness.RingNames(home));
         }
 

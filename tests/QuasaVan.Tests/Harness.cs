@@ -98,6 +98,16 @@ namespace QuasaVan.Tests
             Assert.True(process.WaitForExit(30000), "The program did not end.");
         }
 
+        /// <summary>Starts the screensaver in a window, lets it run, presses the keys and Esc.</summary>
+        public static void RunWindowed(string bin, string home, int milliseconds, params string[] keys)
+        {
+            Process run = Start(Path.Combine(bin, Screensaver), "", home);
+            string window = Window(run);
+            Thread.Sleep(milliseconds);
+            Keys(window, keys.Concat(new[] { "Escape" }).ToArray());
+            AssertEnds(run);
+        }
+
         /// <summary>Belvovan's saveState order: posts, ring, target count, disc distance.</summary>
         public static object[] State(string home)
         {

@@ -23,11 +23,7 @@ namespace QuasaVan.Tests
             Process provider = Harness.Provider(Harness.Feed(Harness.ThreePosts), 2);
             try
             {
-                Process run = Harness.Start(Path.Combine(bin, Harness.Screensaver), "", home);
-                string window = Harness.Window(run);
-                Thread.Sleep(10000);
-                Harness.Keys(window, "Escape");
-                Harness.AssertEnds(run);
+                Harness.RunWindowed(bin, home, 10000);
             }
             finally
             {

@@ -11,17 +11,13 @@ namespace QuasaVan.Tests
         public void WindowedStartSavesSettingsAndStateOnEscapeAndReadsThemBack()
         {
             string home = Harness.NewFolder();
-            Process first = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
-            Harness.Keys(Harness.Window(first), "KP_Add", "KP_Add", "KP_Add", "e", "Escape");
-            Harness.AssertEnds(first);
+            Harness.RunWindowed(Harness.Bin, home, 0, "KP_Add", "KP_Add", "KP_Add", "e");
             Assert.True(File.Exists(Path.Combine(Harness.DataFolder(home), "state.tws")));
             Assert.Equal(-14.4f, float.Parse(Harness.UserSetting(home, "Zoom"), CultureInfo.InvariantCulture), 3);
             Assert.Equal("False", Harness.UserSetting(home, "ShowEarth"));
 
             // The second start changes nothing, so what it saves is what it read.
-            Process second = Harness.Start(Path.Combine(Harness.Bin, Harness.Screensaver), "", home);
-            Harness.Keys(Harness.Window(second), "Escape");
-            Harness.AssertEnds(second);
+            Harness.RunWindowed(Harness.Bin, home, 0);
             Assert.Equal(-14.4f, float.Parse(Harness.UserSetting(home, "Zoom"), CultureInfo.InvariantCulture), 3);
             Assert.Equal("False", Harness.UserSetting(home, "ShowEarth"));
         }
