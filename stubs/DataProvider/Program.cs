@@ -71,10 +71,16 @@ namespace DataProvider
                 }
                 send(response, "text/xml", Encoding.UTF8.GetBytes(info.ToString()));
             }
-            else if (path == "provider" && type == "info" && post(id) != null)
+            else if (path == "provider" && type == "info")
             {
+                XElement found = post(id);
+                if (found == null)
+                {
+                    response.StatusCode = 404;
+                    return;
+                }
                 send(response, "text/xml", Encoding.UTF8.GetBytes(new XElement("PostInfo",
-                    post(id).Elements().Where(e => InfoFields.Contains(e.Name.LocalName))).ToString()));
+                    found.Elements().Where(e => InfoFields.Contains(e.Name.LocalName))).ToString()));
             }
             else if (path == "provider" && (type == "post" || type == "blog"))
             {
