@@ -35,6 +35,7 @@ namespace QuasaVan.Tests
             XDocument recording = XDocument.Load(Directory.GetFiles(recorded).Single());
             recording.Root.SetAttributeValue("updateInterval", "1");
             recording.Save(Path.Combine(recorded, "recordedData.xml"));
+            int recordedPosts = recording.Root.Elements("DataEntity").Count();
 
             Settings.Default["playRecordedData"] = true;
             try
@@ -42,7 +43,7 @@ namespace QuasaVan.Tests
                 Belvovan.dataFolder = Harness.DataFolder(home);
                 DataReader reader = new DataReader();
                 ArrayList played = new ArrayList();
-                for (int i = 0; i < 50 && played.Count < 2; i++)
+                for (int i = 0; i < 50 && played.Count < recordedPosts; i++)
                 {
                     Thread.Sleep(200);
                     played.AddRange(reader.getBlogPosts());
