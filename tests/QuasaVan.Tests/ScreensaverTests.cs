@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace QuasaVan.Tests
@@ -22,13 +23,19 @@ namespace QuasaVan.Tests
             Assert.Equal("False", Harness.UserSetting(home, "ShowEarth"));
         }
 
-        [Fact]
-        public void ScreensaverRunsOnceAndEndsOnAKey()
+        static string CopyAsScr()
         {
             string bin = Harness.CopyOfBin();
             string scr = Path.Combine(bin, "Belvovan Screensaver.scr");
             File.Copy(Path.Combine(bin, Harness.Screensaver), scr, true);
             File.Copy(Path.Combine(bin, Harness.Screensaver + ".config"), scr + ".config", true);
+            return scr;
+        }
+
+        [Fact]
+        public void ScreensaverRunsOnceAndEndsOnAKey()
+        {
+            string scr = CopyAsScr();
             string home = Harness.NewFolder();
 
             Process first = Harness.Start(scr, "/s", home);
@@ -39,6 +46,30 @@ namespace QuasaVan.Tests
 
             Harness.Keys(window, "x");
             Harness.AssertEnds(first);
+        }
+
+        [Fact]
+        public void PreviewTakesNoInputWhileFullScreenEndsOnAMouseMove()
+        {
+            string scr = CopyAsScr();
+            string home = Harness.NewFolder();
+            string root = Harness.Xdotool("search --maxdepth 0 \"\"");
+
+            Process preview = Harness.Start(scr, "/p " + root, home);
+            string window = Harness.Window(preview);
+            Harness.Xdotool("mousemove 100 100");
+            Harness.Xdotool("mousemove 500 400");
+            Harness.Xdotool("click 1");
+            Harness.Keys(window, "x");
+            Thread.Sleep(3000);
+            Assert.False(preview.HasExited, "The preview ended on input.");
+            preview.Kill();
+            preview.WaitForExit();
+
+            Process full = Harness.Start(scr, "/s", home);
+            Harness.Window(full);
+            Harness.Xdotool("mousemove 300 300");
+            Harness.AssertEnds(full);
         }
     }
 }

@@ -116,18 +116,22 @@ namespace Screensavers
 				Control surface = window.Surface;
 				form.Text = TitleText;
 				form.TopMost = mode == ScreensaverMode.Normal;
-				form.KeyPreview = true;
-				form.KeyDown += (sender, e) => { if (KeyDown != null) KeyDown(sender, e); };
-				surface.MouseDown += (sender, e) => raise(MouseDown, sender, e);
-				surface.MouseUp += (sender, e) => raise(MouseUp, sender, e);
-				// A full screen or preview window that appears under a still cursor gets a move
-				// event, which is no move of the user's.
-				surface.MouseMove += (sender, e) =>
+				// A preview sits in the host's settings dialog and takes no input.
+				if (mode != ScreensaverMode.Preview)
 				{
-					if (mode == ScreensaverMode.Windowed || Cursor.Position != startCursor)
-						raise(MouseMove, sender, e);
-				};
-				surface.MouseWheel += (sender, e) => raise(window == windows[0] ? MouseWheel : SecondaryMouse, sender, e);
+					form.KeyPreview = true;
+					form.KeyDown += (sender, e) => { if (KeyDown != null) KeyDown(sender, e); };
+					surface.MouseDown += (sender, e) => raise(MouseDown, sender, e);
+					surface.MouseUp += (sender, e) => raise(MouseUp, sender, e);
+					// A full screen window that appears under a still cursor gets a move event,
+					// which is no move of the user's.
+					surface.MouseMove += (sender, e) =>
+					{
+						if (mode == ScreensaverMode.Windowed || Cursor.Position != startCursor)
+							raise(MouseMove, sender, e);
+					};
+					surface.MouseWheel += (sender, e) => raise(window == windows[0] ? MouseWheel : SecondaryMouse, sender, e);
+				}
 				form.FormClosed += (sender, e) => Application.Exit();
 				form.Show();
 			}
