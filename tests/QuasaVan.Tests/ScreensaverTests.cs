@@ -63,8 +63,7 @@ namespace QuasaVan.Tests
             Harness.Keys(window, "x");
             Thread.Sleep(3000);
             Assert.False(preview.HasExited, "The preview ended on input.");
-            preview.Kill();
-            preview.WaitForExit();
+            Harness.Stop(preview);
 
             Process full = Harness.Start(scr, "/s", home);
             Harness.Window(full);
