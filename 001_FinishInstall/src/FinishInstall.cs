@@ -105,8 +105,12 @@ namespace FinishInstall
                     //Removing links.
                     File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\Belvovan Screensaver.lnk");
                     // Uninstall deletes every link whether or not it was created, since
-                    // File.Delete ignores missing files; a missing parent folder still throws.
-                    File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Microsoft\\Internet Explorer\\Quick Launch\\Belvovan Screensaver.lnk");
+                    // File.Delete ignores missing files; a missing Quick Launch folder is skipped.
+                    try
+                    {
+                        File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Microsoft\\Internet Explorer\\Quick Launch\\Belvovan Screensaver.lnk");
+                    }
+                    catch (System.IO.DirectoryNotFoundException) { }
                     File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu) + "\\Belvovan Screensaver.lnk");
                 }
             }        

@@ -86,9 +86,14 @@ namespace QuasaVan
                                     }
                                 }
                             }
-                            urls = swapUrls;
-                            coordinates = swapCoordinates;
-                            images = swapImages;
+                            // Swapped under the lock that a click holds, so a click never pairs
+                            // old coordinates with new urls.
+                            lock (this)
+                            {
+                                urls = swapUrls;
+                                coordinates = swapCoordinates;
+                                images = swapImages;
+                            }
                         }
                     }
                 }
@@ -117,7 +122,9 @@ namespace QuasaVan
                         timer.Change(currentMsTillNewTry, msTillNewLoadData);
                         currentMsTillNewTry += msTillNewTry;
                     }
-                    s3url = currUrl;
+                    // A null fetch keeps the old URL, so the next load is refused again and
+                    // comes back here.
+                    if (currUrl != null) s3url = currUrl;
                 }
                 else
                 {
@@ -159,6 +166,7 @@ namespace QuasaVan
         {
             // urls and coordinates share their indexes; the first banner hit wins, and non-http(s)
             // links are ignored but still end the search.
+            lock (this)
             for (int i=0; i<coordinates.Count; i++) {
                 if (inButtonArea(coordinates[i], e)) {
                     if (isWebUrl(urls[i])) {

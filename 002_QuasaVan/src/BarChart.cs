@@ -153,6 +153,7 @@ namespace QuasaVan
             y = -Belvovan.CanvasHeight * (windowY / Belvovan.WindowHeight - 0.5);
             z = Belvovan.CanvasWidth * (windowX / Belvovan.WindowWidth - 0.5);
 
+            if (this.fnt != null) this.fnt.Dispose();
             this.fnt = new Font(this.fontName, this.fontsize);
             // A screen Graphics is used only to measure text before the bitmap exists.
             this.g = Graphics.FromHwnd(IntPtr.Zero);
@@ -171,6 +172,7 @@ namespace QuasaVan
             // The bitmap is rounded up to power-of-two sizes for use as an OpenGL texture.
             this.pixelWidth = BelvovanUtil.roundTo2PowerX(this.actualWidth);
             this.pixelHeight = BelvovanUtil.roundTo2PowerX(this.actualHeight);
+            this.g.Dispose();
 
             generateChart();
         }
@@ -214,6 +216,7 @@ namespace QuasaVan
                     {
                         sb = new SolidBrush(this.barColors[i]);
                         g.FillRectangle(sb, barx + this.barWidth * 1.2f * i, this.chartHeight - (float)this.barValues[i] * this.currentScaleData + textHeight, this.barWidth, (float)this.barValues[i] * this.currentScaleData);
+                        sb.Dispose();
                     }
 
                     if (this.barLabels[i] != null)
@@ -227,6 +230,8 @@ namespace QuasaVan
                     }
                 }
 
+                p.Dispose();
+                textbrush.Dispose();
                 g.Dispose();
             }
             catch (Exception)
@@ -544,7 +549,7 @@ namespace QuasaVan
         {
             this.windowX = windowX;
             this.windowY = windowY;
-            generateChart();
+            doSizeChange();
         }
 
         public double Rotation

@@ -734,6 +734,13 @@ namespace QuasaVan
             Gl.glLightfv(Gl.GL_LIGHT1, Gl.GL_DIFFUSE, diffuseLight1);
             Gl.glLightfv(Gl.GL_LIGHT1, Gl.GL_SPECULAR, specularLight1);
 
+            // An out-of-range saved monitor index falls back to monitor 0. It is set before the
+            // window size is read, so the size is that of the monitor drawn on.
+            if (Properties.Settings.Default.openGLmonitor < Windows.Count)
+            {
+                openGLMonitor = Properties.Settings.Default.openGLmonitor;
+            }
+
             //Window
             Size size = Windows[openGLMonitor].Form.ClientSize;
             windowWidth = size.Width;
@@ -759,11 +766,6 @@ namespace QuasaVan
                 {
                     belvovanImage = Properties.Resources.belvovanLogo;
                 }
-            }
-            // An out-of-range saved monitor index falls back to monitor 0.
-            if (Properties.Settings.Default.openGLmonitor < Windows.Count)
-            {
-                openGLMonitor = Properties.Settings.Default.openGLmonitor;
             }
             for (int i = 0; i < Windows.Count; i++)
             {

@@ -127,6 +127,8 @@ namespace QuasaVan
             // drawn texture.
             try
             {
+                // The previous Graphics, the constructor's screen one at first, is let go.
+                g.Dispose();
                 bitmap = new Bitmap(pixelWidth, pixelHeight);
                 g = Graphics.FromImage(bitmap);
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
@@ -160,6 +162,8 @@ namespace QuasaVan
                 // mouseClick test the same rectangle.
                 g.DrawImage(Properties.Resources.closeButton, (int)(actualWidth - Properties.Resources.closeButton.Width * 2), 0, Properties.Resources.closeButton.Width, Properties.Resources.closeButton.Height);
 
+                backgroundSolidBrush.Dispose();
+                textSolidBrush.Dispose();
                 g.Dispose();
             }
             catch (Exception)

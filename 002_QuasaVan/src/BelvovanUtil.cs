@@ -20,11 +20,11 @@ namespace QuasaVan
         public static NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
 
         /// <summary>
-        /// Only these five XML entities are replaced, and "&amp;amp;" goes first, so "&amp;amp;lt;"
-        /// becomes "&lt;" rather than "&amp;lt;".
+        /// Only these five XML entities are replaced, and "&amp;amp;" goes last, so "&amp;amp;lt;"
+        /// becomes "&amp;lt;" and is not decoded twice.
         /// </summary>
         private static string[,] decodeLookUp = 
-            { { "&amp;", "&" }, { "&apos;", "'" }, { "&quot;", "\"" }, { "&lt;", "<" }, { "&gt;", ">" } };
+            { { "&apos;", "'" }, { "&quot;", "\"" }, { "&lt;", "<" }, { "&gt;", ">" }, { "&amp;", "&" } };
         /// <summary>
         /// Each "\n" becomes a space and "\r" is dropped, so "a\r\nb" becomes "a b".
         /// </summary>
@@ -53,7 +53,7 @@ namespace QuasaVan
         public static String truncateAndFilter(String text, Font fnt, float width, int rows,
             bool removeLineBreaks)
         {
-            Graphics gr = Graphics.FromHwnd(IntPtr.Zero);
+            using (Graphics gr = Graphics.FromHwnd(IntPtr.Zero))
             if (text != null)
             {
                 String s = "";
@@ -62,15 +62,14 @@ namespace QuasaVan
                 text = urlDecode(text, removeLineBreaks);
                 for (; rows != 0 && text.Length > 0; rows--) // fetch one textrow at a time
                 {
-                    // IndexOf gives -1 when a character is absent, so whenever either "\r" or "\n"
-                    // is missing the minimum is -1 and the row is taken as the whole rest of the
-                    // text.
-                    int firstLineBreak = Math.Min(text.IndexOf("\r"), text.IndexOf("\n"));
+                    // The first "\r" or "\n", or -1 when there is neither: the row is then the
+                    // whole rest of the text.
+                    int firstLineBreak = text.IndexOfAny(new char[] { '\r', '\n' });
                     while (firstLineBreak == 0)
                     { // there was a line break in the first position, ignore it
-                        // Skips two characters, which assumes a "\r\n" pair at the start.
-                        text = text.Substring(2);
-                        firstLineBreak = Math.Min(text.IndexOf("\r"), text.IndexOf("\n"));
+                        // Skips a "\r\n" pair, or a lone "\r" or "\n".
+                        text = text.Substring(text.StartsWith("\r\n") ? 2 : 1);
+                        firstLineBreak = text.IndexOfAny(new char[] { '\r', '\n' });
                     }
                     if (firstLineBreak > 0)
                     { // found a line break in the text string
@@ -83,12 +82,13 @@ namespace QuasaVan
                     // cut string so it fits the width
                     float r = width / (gr.MeasureString(row_s, fnt).Width);
                     // Scales the row length by the width ratio each pass. Example: a 100-character
-                    // row measuring twice the width keeps 100 * 0.5 - 1 = 49 characters.
+                    // row measuring twice the width keeps 100 * 0.5 - 1 = 49 characters, and a
+                    // row always keeps at least one.
                     while (r < 1 && r * row_s.Length > 1)
                     {
                         // remove as many characters as needed, the +1 and -1:s are to ensure that 
                         // at least one character is removed
-                        row_s = row_s.Remove((int)(r * row_s.Length) - 1);
+                        row_s = row_s.Remove(Math.Max((int)(r * row_s.Length) - 1, 1));
                         int spacePos = row_s.LastIndexOf(' ');
                         // A space among the last ten characters means a word was cut; it is
                         // dropped whole.
@@ -254,9 +254,9 @@ namespace QuasaVan
         // construct material color
         public static float[] makeMaterial(Color color, float alpha, float fade)
         {
-            // Dividing by 256 maps 255 to about 0.996, never quite 1.
-            return makeMaterial(color.R / 256.0f, color.G / 256.0f,
-                color.B / 256.0f, alpha, fade);
+            // Dividing by 255 maps 255 to 1.
+            return makeMaterial(color.R / 255.0f, color.G / 255.0f,
+                color.B / 255.0f, alpha, fade);
         }
         public static float[] makeMaterial(float[] color, float alpha, float fade)
         {

@@ -71,8 +71,8 @@ namespace QuasaVan {
                         // Any movement starts the flash at 0.05.
                         post.FlashColorFactor = 0.05;
                     } else if (post.FlashColorFactor < 0.5) {
-                        // double every something ms.
-                        post.FlashColorFactor *= Math.Pow(2d, ((double)Belvovan.MsSinceLastUpdate) / 10);
+                        // double every something ms, never past 1.
+                        post.FlashColorFactor = Math.Min(1, post.FlashColorFactor * Math.Pow(2d, ((double)Belvovan.MsSinceLastUpdate) / 10));
                     } else if (post.FlashColorFactor < 1) {
                         // rounds to towards 1, half a segment every something ms.
                         for (int i = 0; i < ((double)Belvovan.MsSinceLastUpdate) / 10; i++) {

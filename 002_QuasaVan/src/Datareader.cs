@@ -79,12 +79,11 @@ namespace QuasaVan
             sinceTimerPeroid = currentTime.Subtract(this.lastGetTime);
             
             // If endOfQueueTime is still default or earlier than lastGetTime, this span is zero or
-            // negative; the ratio then becomes infinite or negative, and Math.Min only caps it
-            // above at 1.
+            // negative: the queue is overdue and all of it is released.
             previousTimeSpan = this.endOfQueueTime.Subtract(this.lastGetTime);
             // Capped at 1 so a long gap between calls releases at most the whole pending list,
             // never more.
-            distributingPeriod = Math.Min(1, sinceTimerPeroid.TotalMilliseconds / 
+            distributingPeriod = previousTimeSpan.TotalMilliseconds <= 0 ? 1 : Math.Min(1, sinceTimerPeroid.TotalMilliseconds / 
                 previousTimeSpan.TotalMilliseconds); // do not send too quickly
             
             lock (this.blogPostQueue)
@@ -169,9 +168,9 @@ namespace QuasaVan
                             this.timer.Change(this.currentMsTillNewTry, this.deltaSeconds * 1000);
                             this.currentMsTillNewTry += msTillNewTry;
                         }
-                        // Assigned even when null, in which case the next download fails and goes
-                        // through this path again.
-                        this.s3url = newUrl;
+                        // A null fetch keeps the old address, so the next download is refused
+                        // again and comes back through this path.
+                        if (newUrl != null) this.s3url = newUrl;
                     }
                     else
                     {
@@ -323,7 +322,7 @@ namespace QuasaVan
                         if (hasTimeStamp) // we have made a string containing the datetime, now make a real datetime
                         {// setting blog entry timestamp
                             // Parsed with the current culture; a malformed date throws
-                            // FormatException, which none of the catches below handle.
+                            // FormatException, which ends this load like malformed XML.
                             currentBP.Created = DateTime.Parse(created);
                             hasTimeStamp = false;
                         }
@@ -352,6 +351,9 @@ namespace QuasaVan
             {
             }
             catch (IOException)
+            {
+            }
+            catch (FormatException)
             {
             }
             if (textReader != null)

@@ -25,8 +25,7 @@ namespace QuasaVan
         private System.Drawing.Image inBitmap;
 
         /// <summary>
-        /// If the file is missing, the exception is swallowed and doInit never runs, so inBitmap
-        /// and image stay null and later calls to draw or Width will throw.
+        /// If the file is missing, a blank 1x1 image stands in for it.
         /// </summary>
         public ImageDrawer(string file, double windowX, double windowY)
         {
@@ -40,6 +39,8 @@ namespace QuasaVan
             }
             catch (System.IO.FileNotFoundException e)
             {
+                inBitmap = new System.Drawing.Bitmap(1, 1);
+                doInit();
             }
         }
 
@@ -76,6 +77,7 @@ namespace QuasaVan
             image = new System.Drawing.Bitmap(pixelWidth, pixelHeight);
             System.Drawing.Graphics tempGraphics = System.Drawing.Graphics.FromImage(image);
             tempGraphics.DrawImage(inBitmap, 0, 0, inBitmap.Width, inBitmap.Height);
+            tempGraphics.Dispose();
 
             rect = new System.Drawing.Rectangle(0, 0, image.Width, image.Height);
 

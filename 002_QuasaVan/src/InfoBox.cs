@@ -6,6 +6,7 @@ using System.Xml;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 using Tao.OpenGl;
@@ -123,7 +124,9 @@ namespace QuasaVan
             generate();
         }
 
-        //called whenever changes are made to the bitmap (hide/show)
+        //called whenever changes are made to the bitmap (hide/show); the load thread calls it too,
+        //so it and draw() take turns on this box
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void generate()
         {
             // height starts with the top/close button
@@ -197,6 +200,7 @@ namespace QuasaVan
             try
             {
                 //create bitmap
+                if (bitmap != null) bitmap.Dispose();
                 bitmap = new Bitmap(pixelWidth, pixelHeight);
                 g = Graphics.FromImage(bitmap);
                 g.SmoothingMode = SmoothingMode.HighQuality;
@@ -266,6 +270,8 @@ namespace QuasaVan
                 //draw close button in top right corner
                 g.DrawImage(Resources.closeButton, (int)(actualWidth - Resources.closeButton.Width * 2),
                     0, Resources.closeButton.Width, Resources.closeButton.Height);
+                backgroundSolidBrush.Dispose();
+                textSolidBrush.Dispose();
                 g.Dispose();
             }
             catch (Exception)
@@ -485,6 +491,7 @@ namespace QuasaVan
         #endregion
         #region drawing
         //used to draw the box in the x-wing/y-wing frame
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void draw()
         {
             //animate the rotation to hide state if we're not in show state
@@ -721,8 +728,8 @@ namespace QuasaVan
                         }
                     }
 
-                    // generate() runs on this worker thread. It rebuilds the bitmap from the
-                    // fields that were just loaded.
+                    // generate() runs on this worker thread, in turn with draw(). It rebuilds
+                    // the bitmap from the fields that were just loaded.
                     generate();
                 }
                 catch (FileNotFoundException)
@@ -741,6 +748,10 @@ namespace QuasaVan
                 {
                     //Serious problem, but we don't care. Just continue.
                 }
+                catch (FormatException)
+                {
+                    //a link coordinate that is not a number; the box keeps what it had.
+                }
 
                 if (reader != null)
                 {
@@ -758,12 +769,19 @@ namespace QuasaVan
         #endregion
         #region public accessors/mutators
         /// <summary>
-        /// The old content is cleared first, so no field from the previous post survives. The box
-        /// is drawn right away with the title and location only, and the rest is filled in when the
-        /// background load finishes.
+        /// The old load is stopped and the old content cleared first, so no field from the
+        /// previous post survives. The box is drawn right away with the title and location only,
+        /// and the rest is filled in when the background load finishes.
         /// </summary>
         public void setData(string postId, string postTitle, double? latitude, double? longitude, double[] XYZ)
         {
+            // A load that is still in progress is aborted before the fields are cleared, so slow
+            // results for an older post cannot overwrite this one.
+            if (dataLoadThread != null && dataLoadThread.IsAlive)
+            {
+                dataLoadThread.Abort();
+            }
+
             clearData();
 
             this.postId = postId;
@@ -774,12 +792,6 @@ namespace QuasaVan
 
             generate();
 
-            // A load that is still in progress is aborted, so slow results for an older post
-            // cannot overwrite this one.
-            if (dataLoadThread != null && dataLoadThread.IsAlive)
-            {
-                dataLoadThread.Abort();
-            }
             dataLoadThread = new Thread(loadData);
             dataLoadThread.Start();
         }

@@ -88,7 +88,10 @@ namespace QuasaVan
                         g.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
                         // The close button is drawn at a fixed pixel position on the picture, so
                         // click handling must use the same coordinates.
-                        g.DrawImage(Resources.closeButton, 865, 14, Resources.closeButton.Width, Resources.closeButton.Height);
+                        // Each read of the resource makes a new bitmap, so it is read once and let go.
+                        Bitmap closeButton = Resources.closeButton;
+                        g.DrawImage(closeButton, 865, 14, closeButton.Width, closeButton.Height);
+                        closeButton.Dispose();
                         g.Dispose();
                     Rectangle rec = new Rectangle(0, 0, temp.Width, temp.Height);
                     System.Drawing.Imaging.BitmapData bitmapdata = temp.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);

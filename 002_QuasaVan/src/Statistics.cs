@@ -84,10 +84,11 @@ namespace QuasaVan
                 WebClient Client = new WebClient();
                 Client.DownloadFile(s3url, Belvovan.dataFolder + "\\" + statFileName + ".zip");
 
-                Ionic.Zip.ZipFile z = Ionic.Zip.ZipFile.Read(Belvovan.dataFolder + "\\" + statFileName + ".zip");
-                File.Delete(Belvovan.dataFolder + "\\" + statFileName);
-                z.ExtractAll(Belvovan.dataFolder);
-                z.Dispose();
+                using (Ionic.Zip.ZipFile z = Ionic.Zip.ZipFile.Read(Belvovan.dataFolder + "\\" + statFileName + ".zip"))
+                {
+                    File.Delete(Belvovan.dataFolder + "\\" + statFileName);
+                    z.ExtractAll(Belvovan.dataFolder);
+                }
             }
             catch (System.Net.WebException e)
             {
@@ -105,8 +106,9 @@ namespace QuasaVan
                         tLoadData.Change(currentMsTillNewTry, msTillNewLoadData);
                         currentMsTillNewTry += msTillNewTry;
                     }
-                    // This may set s3url to null when the fetch returns null.
-                    s3url = currUrl;
+                    // A null fetch keeps the old URL, so the next download is refused again and
+                    // comes back here.
+                    if (currUrl != null) s3url = currUrl;
                 }
                 else {
                     tLoadData.Change(msTillNewTry, msTillNewLoadData);
@@ -183,6 +185,8 @@ namespace QuasaVan
             }
             catch (System.IO.IOException e) {
             }
+            catch (FormatException e) {
+            }
             
             if (r!=null) {
                 r.Close();
@@ -191,12 +195,12 @@ namespace QuasaVan
 
         private void fillInData() {
             int startIndex;
-            if (statListDay != null) {
+            if (statListDay != null && statListDay.Count > 0) {
                 // The last entry is treated as the newest. startIndex counts the whole days since
-                // then, so bar i takes entry i+startIndex+1; with 40 entries and startIndex 0,
-                // bars 0 to 27 take entries 1 to 28.
+                // then, less the entries beyond 29, so bar i takes entry i+startIndex+1; with 40
+                // entries and the newest from today, bars 0 to 27 take entries 12 to 39.
                 TimeSpan ts = DateTime.Now.ToUniversalTime().Subtract(statListDay[statListDay.Count - 1].When);
-                startIndex = (int)Math.Floor(ts.TotalDays);
+                startIndex = (int)Math.Floor(ts.TotalDays) + statListDay.Count - 29;
                 for (int i = 0; i < 28; i++) {
                     if ((((i + startIndex + 1) >= 0) && ((i + startIndex + 1) < statListDay.Count)))
                     {
@@ -209,9 +213,9 @@ namespace QuasaVan
                 }
             }
 
-            if (statListHour != null) { 
+            if (statListHour != null && statListHour.Count > 0) { 
                 TimeSpan ts = DateTime.Now.ToUniversalTime().Subtract(statListHour[statListHour.Count-1].When);
-                startIndex = (int)Math.Floor(ts.TotalHours);
+                startIndex = (int)Math.Floor(ts.TotalHours) + statListHour.Count - 25;
                 for (int i = 0; i < 24; i++) {
                     if ((((i + startIndex + 1) >= 0) && ((i + startIndex + 1) < statListHour.Count)))
                     {

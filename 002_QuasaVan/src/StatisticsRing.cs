@@ -193,7 +193,8 @@ namespace QuasaVan
                 }
                 else
                 {
-                    hidingRot = Math.PI / 2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    hidingRot = 0;
                     hide();
                 }
             }
@@ -221,10 +222,9 @@ namespace QuasaVan
                 Gl.glRotated(-90 - hidingRot * 180 / Math.PI, 0, 1, 0);
                 for (int i = 0; i < statisticsList.Count; i++)
                 {
-                    // When the totals are 0 these divisions produce NaN or infinity. In practice
-                    // the loop only runs over items that were summed into those totals.
+                    // While no keyword has grown yet, the current total is 0 and every share is 0.
                     double relTarget = statisticsList[i].Target / totalNumberTarget;
-                    double relCurrent = statisticsList[i].Current / totalNumberCurrent;
+                    double relCurrent = totalNumberCurrent > 0 ? statisticsList[i].Current / totalNumberCurrent : 0;
                     // Keywords at or above the threshold fade in and keep their flash color.
                     // Smaller ones fade out into plain ring color, so their share passes smoothly
                     // into "Others".

@@ -123,9 +123,11 @@ namespace QuasaVan
         private void generateText()
         {
             generateXYZ();
+            if (fnt != null) fnt.Dispose();
             fnt = new Font(fontName, fontSize);
             g = Graphics.FromHwnd(IntPtr.Zero); //Just a stub
             sz = g.MeasureString(text, fnt);
+            g.Dispose();
             this.textWidth = sz.Width;
             this.textHeight = sz.Height;
 
@@ -141,6 +143,7 @@ namespace QuasaVan
 
             try
             {
+                if (bitmap != null) bitmap.Dispose();
                 bitmap = new Bitmap(pixelWidth, pixelHeight);
                 g = Graphics.FromImage(bitmap);
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
@@ -151,11 +154,14 @@ namespace QuasaVan
                     PointF[] points = BelvovanUtil.makeFrame(0, 0, (float)textWidth - 1, (float)textHeight - 1, 10);
                     SolidBrush backgroundSolidBrush = new SolidBrush(Properties.Settings.Default.textBackgroundColor);
                     g.FillPolygon(backgroundSolidBrush, points);
-                    g.DrawString(text, new Font(fontName, fontSize), new SolidBrush(this.color), (float)sz.Height * 0.25f, 0f);
+                    backgroundSolidBrush.Dispose();
+                    using (SolidBrush textBrush = new SolidBrush(this.color))
+                        g.DrawString(text, fnt, textBrush, (float)sz.Height * 0.25f, 0f);
                 }
                 else
                 {
-                    g.DrawString(text, new Font(fontName, fontSize), new SolidBrush(color), 0f, 0f);
+                    using (SolidBrush textBrush = new SolidBrush(color))
+                        g.DrawString(text, fnt, textBrush, 0f, 0f);
                 }
                 g.Dispose();
             }
@@ -194,7 +200,8 @@ namespace QuasaVan
                 }
                 else
                 {
-                    rot = Math.PI / 2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    rot = 0;
                     hide();
                 }
 

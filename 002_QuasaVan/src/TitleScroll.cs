@@ -122,6 +122,7 @@ namespace QuasaVan
             pixelHeight = BelvovanUtil.roundTo2PowerX(actualHeight * relativeTextureHeight);
 
             // The bitmap is rebuilt at the new size, so all rows must be re-measured and redrawn.
+            if (bitmap != null) { g.Dispose(); bitmap.Dispose(); }
             bitmap = new Bitmap(pixelWidth, pixelHeight);
             g = Graphics.FromImage(bitmap);
             g.SmoothingMode = SmoothingMode.HighQuality;
@@ -361,8 +362,8 @@ namespace QuasaVan
                 }
 
                 double highlightsRegionRatio = 0.15;
-                Gl.glBegin(Gl.GL_LINES);
                 Gl.glLineWidth(0.25f);
+                Gl.glBegin(Gl.GL_LINES);
                 for (int i = 0; i <= displayLength; i++)
                 {
                     if(titleList[i].Xyz != null) {
@@ -412,9 +413,9 @@ namespace QuasaVan
                             // Each link is two segments: one from just past the title text (6 px
                             // padding) to 10 px beyond the panel's right edge, and one from there
                             // to the point on the globe.
-                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z + baseLeft + displayLen * Belvovan.PixelMappingScale);
-                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z + baseLeft + (actualWidth + 10) * Belvovan.PixelMappingScale);
-                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z + baseLeft + (actualWidth + 10) * Belvovan.PixelMappingScale); 
+                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z - baseLeft + displayLen * Belvovan.PixelMappingScale);
+                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z - baseLeft + (actualWidth + 10) * Belvovan.PixelMappingScale);
+                            Gl.glVertex3d(x, y + baseTop - (screenPos * Belvovan.PixelMappingScale), z - baseLeft + (actualWidth + 10) * Belvovan.PixelMappingScale); 
                             Gl.glVertex3d(titlePoint[0], titlePoint[1], titlePoint[2]);
                         }
                     }
@@ -458,11 +459,11 @@ namespace QuasaVan
                     Gl.glTexCoord2d(textTexWidth, selectedTexCoordBase);
                     Gl.glVertex3d(x, y + baseTop - ((activeSlot - listOffset) * rowHeight * Belvovan.PixelMappingScale), z + baseRight);
                     Gl.glTexCoord2d(0, selectedTexCoordBase);
-                    Gl.glVertex3d(x, y + baseTop - ((activeSlot - listOffset) * rowHeight * Belvovan.PixelMappingScale), z + baseLeft);
+                    Gl.glVertex3d(x, y + baseTop - ((activeSlot - listOffset) * rowHeight * Belvovan.PixelMappingScale), z - baseLeft);
                     Gl.glTexCoord2d(textTexWidth, selectedTexCoordTop);
                     Gl.glVertex3d(x, y + baseTop - ((activeSlot + 1 - listOffset) * rowHeight * Belvovan.PixelMappingScale), z + baseRight);
                     Gl.glTexCoord2d(0, selectedTexCoordTop);
-                    Gl.glVertex3d(x, y + baseTop - ((activeSlot + 1 - listOffset) * rowHeight * Belvovan.PixelMappingScale), z + baseLeft);
+                    Gl.glVertex3d(x, y + baseTop - ((activeSlot + 1 - listOffset) * rowHeight * Belvovan.PixelMappingScale), z - baseLeft);
                     Gl.glEnd();
                 }
 

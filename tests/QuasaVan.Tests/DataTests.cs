@@ -35,9 +35,27 @@ namespace QuasaVan.Tests
         }
 
         [Fact]
+        public void APostWithAMalformedDateEndsItsLoadButNotTheProgram()
+        {
+            Process provider = Harness.Provider(Harness.Feed("bad", "<PostTitle>Bad date</PostTitle><Lat>1</Lat><Long>2</Long><Created>not a date</Created>"), 2);
+            string home = Harness.NewFolder();
+            try
+            {
+                Harness.RunWindowed(Harness.Bin, home, 6000);
+            }
+            finally
+            {
+                Harness.Stop(provider);
+            }
+            // Only a program that lived to see Esc saves its state.
+            Assert.True(File.Exists(Path.Combine(Harness.DataFolder(home), "state.tws")));
+        }
+
+        [Fact]
         public void InfoFromTheProviderFillsTheInfoBox()
         {
-            Process provider = Harness.Provider(Harness.Feed(Harness.ThreePosts), 60);
+            Process provider = Harness.Provider(Harness.Feed(Harness.ThreePosts.Concat(new[] {
+                "badlink", "<PostTitle>Links</PostTitle><Link><LinkId>x</LinkId><LinkLat>north</LinkLat></Link>" }).ToArray()), 60);
             try
             {
                 Belvovan.userID = "test";
@@ -48,6 +66,10 @@ namespace QuasaVan.Tests
                     Thread.Sleep(200);
                 // Summary, blog name, country and city rows were added.
                 Assert.True(box.Height > titleAndPlace + 40);
+
+                // A link coordinate that is no number ends that load, not this test's process.
+                box.setData("badlink", "Links", null, null, null);
+                Thread.Sleep(3000);
             }
             finally
             {
