@@ -252,7 +252,8 @@ namespace QuasaVan
                 }
                 else
                 {
-                    this.rot = Math.PI / 2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    this.rot = 0;
                     this.hide();
                 }
             }

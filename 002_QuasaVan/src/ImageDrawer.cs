@@ -120,7 +120,8 @@ namespace QuasaVan
                 }
                 else
                 {
-                    rot = Math.PI / 2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    rot = 0;
                     hide();
                 }
             }

@@ -504,7 +504,8 @@ namespace QuasaVan
                 }
                 else
                 {
-                    rot = MathHelper.PiOver2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    rot = 0;
                     hide();
                 }
             }

@@ -308,7 +308,8 @@ namespace QuasaVan
                     rot = newRot;
                 }
                 else {
-                    rot = Math.PI / 2;
+                    // Back at rest once hidden, so show() or animateShow can bring it back.
+                    rot = 0;
                     hide();
                 }
             }
