@@ -343,8 +343,8 @@ namespace QuasaVan
                         infoBox.SpinTo = false;
 
                         // Move according to mouse position
-                        Properties.Settings.Default.SpinX = ((double)(e.X - windowWidth / 2) / (double)windowHeight) * 200 - spinXZero;
-                        Properties.Settings.Default.SpinY = ((double)(e.Y - windowHeight / 2) / (double)windowHeight) * 180 - spinYZero;
+                        Properties.Settings.Default.SpinX = ((double)(e.X - windowWidth / 2) / windowHeight) * 200 - spinXZero;
+                        Properties.Settings.Default.SpinY = ((double)(e.Y - windowHeight / 2) / windowHeight) * 180 - spinYZero;
                         Properties.Settings.Default.SpinY = Math.Min(Math.Max(Properties.Settings.Default.SpinY, -90.0), 90.0);
                     }
                     else
@@ -562,24 +562,24 @@ namespace QuasaVan
         /// </summary>
         public static void setSpinZero(int x, int y)
         {
-            spinXZero = ((double)(x - windowWidth / 2) / (double)windowHeight) * 200 - Properties.Settings.Default.SpinX;
-            spinYZero = ((double)(y - windowHeight / 2) / (double)windowHeight) * 180 - Properties.Settings.Default.SpinY;
+            spinXZero = ((double)(x - windowWidth / 2) / windowHeight) * 200 - Properties.Settings.Default.SpinX;
+            spinYZero = ((double)(y - windowHeight / 2) / windowHeight) * 180 - Properties.Settings.Default.SpinY;
         }
 
         private void DoSizeChange()
         {
             Size size = Windows[openGLMonitor].Form.ClientSize;
             windowWidth = size.Width;
-            windowHeight = Windows[openGLMonitor].Form.ClientSize.Height;
+            windowHeight = size.Height;
             closeX = windowWidth - 23 - closeWidth;
             if (isScreenSaver)
             {
-                helpX = windowWidth - 20 - 22;
+                helpX = windowWidth - 20 - helpWidth;
                 helpY = 48;
             }
             else
             {
-                helpX = windowWidth - 17 - 22;
+                helpX = windowWidth - 17 - helpWidth;
                 helpY = 18;
             }
             // Zoom is relative to the default camera distance and the height at startup. Example:
@@ -605,7 +605,7 @@ namespace QuasaVan
             Gl.glNewList(displayListID[(int)Lists.BELVOVANLOGO], Gl.GL_COMPILE);
             {
                 DateTime dateTime = DateTime.Now;
-                if (dateTime.Month == 12 && (DateTime.Now.Day == 24 || DateTime.Now.Day == 25))
+                if (dateTime.Month == 12 && (dateTime.Day == 24 || dateTime.Day == 25))
                 {
                     //It's christmas season!
                     new ImageDrawer(Properties.Resources.belvovanXmas, 20, 20);
@@ -744,7 +744,7 @@ namespace QuasaVan
             //Window
             Size size = Windows[openGLMonitor].Form.ClientSize;
             windowWidth = size.Width;
-            windowHeight = Windows[openGLMonitor].Form.ClientSize.Height;
+            windowHeight = size.Height;
             initWindowHeight = windowHeight;
 
             //Camera
@@ -757,7 +757,7 @@ namespace QuasaVan
             Image belvovanImage;
             {
                 DateTime dateTime = DateTime.Now;
-                if (dateTime.Month == 12 && (DateTime.Now.Day == 24 || DateTime.Now.Day == 25))
+                if (dateTime.Month == 12 && (dateTime.Day == 24 || dateTime.Day == 25))
                 {
                     //It's christmas season!
                     belvovanImage = Properties.Resources.belvovanXmas;
@@ -829,24 +829,24 @@ namespace QuasaVan
             const int CLOCK_X_LABEL_MARGIN = 30;
             const int CLOCK_X_OFFSET = 15;
 
-            double cddX = windowWidth - CLOCK_MARGIN;
+            double textX = windowWidth - CLOCK_MARGIN;
             screenText = new TextDrawer[4];
 
             // The placeholder strings size each text's initial width for the layout. Positions are
             // recomputed each frame in DoUpdate.
             screenText[(int)Texts.CLOCK] = new TextDrawer("00:00:00:00", 20.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
-                Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
-            cddX -= screenText[(int)Texts.CLOCK].TextWidth + CLOCK_X_MARGIN;
+                Properties.Settings.Default.clockAndCounterColor, textX, CLOCK_X_OFFSET);
+            textX -= screenText[(int)Texts.CLOCK].TextWidth + CLOCK_X_MARGIN;
             screenText[(int)Texts.CLOCKLABEL] = new TextDrawer("Time", 6.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
-                Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
-            cddX -= screenText[(int)Texts.CLOCKLABEL].TextWidth + CLOCK_X_LABEL_MARGIN;
+                Properties.Settings.Default.clockAndCounterColor, textX, CLOCK_X_OFFSET);
+            textX -= screenText[(int)Texts.CLOCKLABEL].TextWidth + CLOCK_X_LABEL_MARGIN;
 
             screenText[(int)Texts.BLOGPOST] = new TextDrawer("123456789", 20.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
-                Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
+                Properties.Settings.Default.clockAndCounterColor, textX, CLOCK_X_OFFSET);
 
-            cddX -= screenText[(int)Texts.BLOGPOST].TextWidth + CLOCK_X_MARGIN;
+            textX -= screenText[(int)Texts.BLOGPOST].TextWidth + CLOCK_X_MARGIN;
             screenText[(int)Texts.BLOGPOSTLABEL] = new TextDrawer("Blog posts", 6.0f, "Arial", TextDrawer.VAlign.Top, TextDrawer.HAlign.Right, 0,
-                Properties.Settings.Default.clockAndCounterColor, cddX, CLOCK_X_OFFSET);
+                Properties.Settings.Default.clockAndCounterColor, textX, CLOCK_X_OFFSET);
             screenText[(int)Texts.CLOCK].Visible = Properties.Settings.Default.ShowScreenText;
             screenText[(int)Texts.CLOCKLABEL].Visible = Properties.Settings.Default.ShowScreenText;
             screenText[(int)Texts.BLOGPOST].Visible = Properties.Settings.Default.ShowScreenText;
@@ -1045,14 +1045,14 @@ namespace QuasaVan
             // shifts left by the previous width, rounded, plus a 2 px gap, or a 30 px gap between
             // the clock group and the counter group. This runs every frame because the text widths
             // change.
-            double cddY = windowWidth - 20 - closeWidth - 20;
-            screenText[0].setPosition(cddY, 15);
-            cddY -= Math.Round(screenText[0].TextWidth) + 2;
-            screenText[1].setPosition(cddY, 15);
-            cddY -= Math.Round(screenText[1].TextWidth) + 30;
-            screenText[2].setPosition(cddY, 15);
-            cddY -= Math.Round(screenText[2].TextWidth) + 2;
-            screenText[3].setPosition(cddY, 15);
+            double textX = windowWidth - 20 - closeWidth - 20;
+            screenText[(int)Texts.CLOCK].setPosition(textX, 15);
+            textX -= Math.Round(screenText[(int)Texts.CLOCK].TextWidth) + 2;
+            screenText[(int)Texts.CLOCKLABEL].setPosition(textX, 15);
+            textX -= Math.Round(screenText[(int)Texts.CLOCKLABEL].TextWidth) + 30;
+            screenText[(int)Texts.BLOGPOST].setPosition(textX, 15);
+            textX -= Math.Round(screenText[(int)Texts.BLOGPOST].TextWidth) + 2;
+            screenText[(int)Texts.BLOGPOSTLABEL].setPosition(textX, 15);
 
             blogPostViz.update();
             statisticsRing.update();
