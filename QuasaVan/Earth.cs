@@ -100,24 +100,24 @@ namespace QuasaVan
             // Chord length of one discDistance step on a unit circle, used below to space discs
             // evenly along the spiral.
             double cutOffArea = Math.Sin(Settings.Default.discDistance * Math.PI / 180);
-            double currentAngle1 = -88;
-            double currentAngle2 = 0;
+            double currentLatitude = -88;
+            double currentLongitude = 0;
 
             int textureSurfaceX;
             int textureSurfaceY;
 
-            while (currentAngle1 < 89)
+            while (currentLatitude < 89)
             {
                 // Longitude 0 maps to the middle of the texture; with a 1024 wide texture and
                 // longitude 90, x is floor(270 / 360 * 1024) = 768.
-                textureSurfaceX = (int)Math.Floor(((180 + currentAngle2) % 360) / 360 * textureSurface.Width);
-                textureSurfaceY = (int)Math.Floor(((currentAngle1 + 90) / 180) * textureSurface.Height);
+                textureSurfaceX = (int)Math.Floor(((180 + currentLongitude) % 360) / 360 * textureSurface.Width);
+                textureSurfaceY = (int)Math.Floor(((currentLatitude + 90) / 180) * textureSurface.Height);
                 if (textureSurface.getPixel(textureSurfaceX, textureSurfaceY))
                 {
                     // Latitude is stored negated, and the bucket index uses 90 minus the angle, so
                     // this bucket index and the negated stored latitude agree on the same band
                     // ordering.
-                    lookUp[(int) ((90 - currentAngle1)/Settings.Default.discDistance)].Add(new double[] { -currentAngle1, currentAngle2, discNumber });
+                    lookUp[(int) ((90 - currentLatitude)/Settings.Default.discDistance)].Add(new double[] { -currentLatitude, currentLongitude, discNumber });
 
                     double[][] discAngled = new double[Settings.Default.discNumberOfSides][];
                     double[][] discDownwardsAngled = new double[Settings.Default.discNumberOfSides][];
@@ -128,14 +128,14 @@ namespace QuasaVan
                     {
                         // Order matters: translate onto the sphere first, then tilt to latitude
                         // about the z axis, then turn to longitude about the y axis.
-                        discAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(BelvovanUtil.translate(disc[i], Settings.Default.earthRadius, 0, 0), currentAngle1, 0, 0, -1), currentAngle2, 0, 1, 0);
-                        discDownwardsAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(BelvovanUtil.translate(discDownwards[i], Settings.Default.earthRadius, 0, 0), currentAngle1, 0, 0, -1), currentAngle2, 0, 1, 0);
-                        discNormalsAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(discNormals[i], currentAngle1, 0, 0, -1), currentAngle2, 0, 1, 0);
+                        discAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(BelvovanUtil.translate(disc[i], Settings.Default.earthRadius, 0, 0), currentLatitude, 0, 0, -1), currentLongitude, 0, 1, 0);
+                        discDownwardsAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(BelvovanUtil.translate(discDownwards[i], Settings.Default.earthRadius, 0, 0), currentLatitude, 0, 0, -1), currentLongitude, 0, 1, 0);
+                        discNormalsAngled[i] = BelvovanUtil.rotate(BelvovanUtil.rotate(discNormals[i], currentLatitude, 0, 0, -1), currentLongitude, 0, 1, 0);
                     }
                     earthCylinderTop.Add(discAngled);
                     earthCylinderBottom.Add(discDownwardsAngled);
                     earthCylinderNormals.Add(discNormalsAngled);
-                    earthCylinderTopBottomNormals.Add(BelvovanUtil.rotate(BelvovanUtil.rotate(sideways, currentAngle1, 0, 0, -1), currentAngle2, 0, 1, 0));
+                    earthCylinderTopBottomNormals.Add(BelvovanUtil.rotate(BelvovanUtil.rotate(sideways, currentLatitude, 0, 0, -1), currentLongitude, 0, 1, 0));
 
                     indexLookUp.Add(discNumber);
                 }
@@ -145,19 +145,19 @@ namespace QuasaVan
 
                 // Radius of the latitude circle shrinks toward the poles, so the longitude step
                 // grows there and the latitude step shrinks.
-                double currentCircleRadius = Math.Cos((currentAngle1 * Math.PI) / 180);
+                double currentCircleRadius = Math.Cos((currentLatitude * Math.PI) / 180);
 
                 double currentCircumference = 2 * Math.PI * currentCircleRadius;
                 // Example at the equator with discDistance 2: cutOffArea is about 0.0349,
                 // circumference 6.283, so the step is about 0.00556 turns, or 2 degrees of
                 // longitude, and latitude rises by about 0.011 degrees.
-                double currentAngleDiff1 = cutOffArea / currentCircumference;
-                double currentAngleArea = currentAngleDiff1 * Settings.Default.discDistance;
+                double longitudeStep = cutOffArea / currentCircumference;
+                double latitudeStep = longitudeStep * Settings.Default.discDistance;
 
                 // Kept in 0 to 360 so the texture lookup above and the longitude stored in lookUp
                 // stay in range.
-                currentAngle2 = (currentAngle2 + (currentAngleDiff1 * 360)) % 360;
-                currentAngle1 += currentAngleArea;
+                currentLongitude = (currentLongitude + (longitudeStep * 360)) % 360;
+                currentLatitude += latitudeStep;
             }
         }
 
@@ -228,7 +228,7 @@ namespace QuasaVan
         /// </summary>
         public static double?[] findNearestDisc(double? latitude, double? longitude)
         {
-            int relevantDiscTopDown = -1;
+            int relevantDiscNumber = -1;
             double? relevantDiscLatitude = null;
             double? relevantDiscLongitude = null;
             if (latitude != null && longitude != null)
@@ -253,20 +253,20 @@ namespace QuasaVan
                         double dist;
                         double localMinLat;
                         double localMinLong;
-                        int localTopDown;
+                        int localDiscNumber;
                         // Picks whichever of the two neighbouring discs is closer in longitude,
                         // treating 0 and 360 as the same point.
                         if (distance(longitude, lookUp[latitudeMove][index][1]) > distance(longitude, lookUp[latitudeMove][indexBefore][1]))
                         {
                             localMinLat = lookUp[latitudeMove][indexBefore][0];
                             localMinLong = lookUp[latitudeMove][indexBefore][1];
-                            localTopDown = (int)lookUp[latitudeMove][indexBefore][2];
+                            localDiscNumber = (int)lookUp[latitudeMove][indexBefore][2];
                         }
                         else
                         {
                             localMinLat = lookUp[latitudeMove][index][0];
                             localMinLong = lookUp[latitudeMove][index][1];
-                            localTopDown = (int)lookUp[latitudeMove][index][2];
+                            localDiscNumber = (int)lookUp[latitudeMove][index][2];
                         }
                         // Mixes degrees of latitude and longitude directly, without scaling
                         // longitude by latitude.
@@ -276,12 +276,12 @@ namespace QuasaVan
                             minDist = dist;
                             relevantDiscLatitude = localMinLat;
                             relevantDiscLongitude = localMinLong;
-                            relevantDiscTopDown = localTopDown;
+                            relevantDiscNumber = localDiscNumber;
                         }
                     }
                 }
             }
-            return new double?[] { relevantDiscLatitude, relevantDiscLongitude, relevantDiscTopDown }; 
+            return new double?[] { relevantDiscLatitude, relevantDiscLongitude, relevantDiscNumber }; 
         }
 
         /// <summary>
