@@ -535,7 +535,7 @@ namespace QuasaVan
             {
                 this.show();
                 // Starts at the angle where the cosine is 0, so the panel opens from zero size.
-                this.rot = -4.712388980384690;     // -3/2*pi
+                this.rot = -3 * MathHelper.PiOver2;
             }
         }
         public bool Visible

@@ -110,35 +110,35 @@ namespace QuasaVan
                     double dist = Math.Sign(Belvovan.CameraPosition[0]) * (Math.Abs(Belvovan.CameraPosition[0]) - (Settings.Default.defaultPlaneDistance - 1));
                     // Height of the visible area at that depth, from the vertical lens angle; with
                     // a 45 degree lens and a distance of 10 this is about 8.28.
-                    double hh = 2 * Math.Abs(Belvovan.CameraPosition[0] - dist) * Math.Tan(Belvovan.CameraLensAngle * Math.PI / 360);
-                    double ww = hh * Belvovan.WindowWidth / Belvovan.WindowHeight;
-                    double pp = hh / Belvovan.WindowHeight;
-                    double x1 = hh * 0.5, y1 = -ww * 0.5;
-                    double y2 = Belvovan.WindowWidth * pp / 2;
-                    double z1 = y1 + y2;
+                    double visibleHeight = 2 * Math.Abs(Belvovan.CameraPosition[0] - dist) * Math.Tan(Belvovan.CameraLensAngle * Math.PI / 360);
+                    double visibleWidth = visibleHeight * Belvovan.WindowWidth / Belvovan.WindowHeight;
+                    double pixelScale = visibleHeight / Belvovan.WindowHeight;
+                    double topY = visibleHeight * 0.5, leftZ = -visibleWidth * 0.5;
+                    double halfWidth = Belvovan.WindowWidth * pixelScale / 2;
+                    double centerZ = leftZ + halfWidth;
 
                     // Shrinks the quad's width as it turns, giving the swing effect; at rot = pi/2
                     // the width is zero.
-                    double sine2 = Math.Cos(rot);
+                    double cosRot = Math.Cos(rot);
 
                     // These are fractions of the padded texture; they are used negated on the left
                     // and bottom edges so the picture sits centred in the window.
                     float left = (float)((Belvovan.WindowWidth - pictureWidth) / (2 * pixelWidth));
                     float bottom = (float)((Belvovan.WindowHeight - pictureHeight) / (2 * pixelHeight));
 
-                    float right = (float)((Belvovan.WindowWidth + pictureWidth) / (2 * pixelWidth))+0;
-                    float top = (float)((Belvovan.WindowHeight + pictureHeight) / (2 * pixelHeight))+0;
+                    float right = (float)((Belvovan.WindowWidth + pictureWidth) / (2 * pixelWidth));
+                    float top = (float)((Belvovan.WindowHeight + pictureHeight) / (2 * pixelHeight));
 
                     Gl.glEnable(Gl.GL_TEXTURE_2D);
                     Gl.glBegin(Gl.GL_QUADS);
                         Gl.glTexCoord2f(-left, top);
-                        Gl.glVertex3d(dist, x1 - Belvovan.WindowHeight * pp, z1 - sine2 * y2);
+                        Gl.glVertex3d(dist, topY - Belvovan.WindowHeight * pixelScale, centerZ - cosRot * halfWidth);
                         Gl.glTexCoord2f(right, top);
-                        Gl.glVertex3d(dist, x1 - Belvovan.WindowHeight * pp, z1 + sine2 * y2);
+                        Gl.glVertex3d(dist, topY - Belvovan.WindowHeight * pixelScale, centerZ + cosRot * halfWidth);
                         Gl.glTexCoord2f(right, -bottom);
-                        Gl.glVertex3d(dist, x1, z1 + sine2 * y2);
+                        Gl.glVertex3d(dist, topY, centerZ + cosRot * halfWidth);
                         Gl.glTexCoord2f(-left, -bottom);
-                        Gl.glVertex3d(dist, x1, z1 - sine2 * y2);
+                        Gl.glVertex3d(dist, topY, centerZ - cosRot * halfWidth);
                     Gl.glEnd();
                     Gl.glDisable(Gl.GL_TEXTURE_2D);
                 }
@@ -186,7 +186,7 @@ namespace QuasaVan
             if (!visible)
             {
                 show();
-                rot = -4.71238898038469;
+                rot = -3 * MathHelper.PiOver2;
             }
         }
     }
