@@ -135,7 +135,7 @@ namespace QuasaVan
             {
                 // With a background, a quarter of the line height is added as padding on each side
                 // of the text.
-                this.textWidth += (double)sz.Height * 0.5;
+                this.textWidth += sz.Height * 0.5;
             }
 
             this.pixelWidth = BelvovanUtil.roundTo2PowerX(this.textWidth);
@@ -156,7 +156,7 @@ namespace QuasaVan
                     g.FillPolygon(backgroundSolidBrush, points);
                     backgroundSolidBrush.Dispose();
                     using (SolidBrush textBrush = new SolidBrush(this.color))
-                        g.DrawString(text, fnt, textBrush, (float)sz.Height * 0.25f, 0f);
+                        g.DrawString(text, fnt, textBrush, sz.Height * 0.25f, 0f);
                 }
                 else
                 {
@@ -250,10 +250,10 @@ namespace QuasaVan
                 // a y offset then a z offset from the anchor.
                 double sin = Math.Sin(rotateAngle);
                 double cosAngle = Math.Cos(rotateAngle);
-                double[] p0 = { -baseLeft * sin + baseTop * cosAngle, -baseLeft * cosAngle - baseTop * sin };
-                double[] p3 = { baseRight * sin + baseTop * cosAngle, baseRight * cosAngle - baseTop * sin };
-                double[] p1 = { -baseBottom * cosAngle - baseLeft * sin, baseBottom * sin - baseLeft * cosAngle };
-                double[] p2 = { baseRight * sin - baseBottom * cosAngle, baseRight * cosAngle + baseBottom * sin };
+                double[] tl = { -baseLeft * sin + baseTop * cosAngle, -baseLeft * cosAngle - baseTop * sin };
+                double[] tr = { baseRight * sin + baseTop * cosAngle, baseRight * cosAngle - baseTop * sin };
+                double[] bl = { -baseBottom * cosAngle - baseLeft * sin, baseBottom * sin - baseLeft * cosAngle };
+                double[] br = { baseRight * sin - baseBottom * cosAngle, baseRight * cosAngle + baseBottom * sin };
 
                 float pixelTextureConvertX = (float)textWidth / pixelWidth;
                 float pixelTextureConvertY = (float)textHeight / pixelHeight;
@@ -263,10 +263,10 @@ namespace QuasaVan
 
                 Gl.glBegin(Gl.GL_QUADS);
                 Gl.glNormal3f(-1.0f, .0f, .0f);
-                Gl.glTexCoord2f(0f, 0f); Gl.glVertex3d(this.x, this.y + p0[0], this.z + p0[1]);
-                Gl.glTexCoord2f(0f, pixelTextureConvertY); Gl.glVertex3d(this.x, this.y + p1[0], this.z + p1[1]);
-                Gl.glTexCoord2f(pixelTextureConvertX, pixelTextureConvertY); Gl.glVertex3d(this.x, this.y + p2[0], this.z + p2[1]);
-                Gl.glTexCoord2f(pixelTextureConvertX, 0f); Gl.glVertex3d(this.x, this.y + p3[0], this.z + p3[1]);
+                Gl.glTexCoord2f(0f, 0f); Gl.glVertex3d(this.x, this.y + tl[0], this.z + tl[1]);
+                Gl.glTexCoord2f(0f, pixelTextureConvertY); Gl.glVertex3d(this.x, this.y + bl[0], this.z + bl[1]);
+                Gl.glTexCoord2f(pixelTextureConvertX, pixelTextureConvertY); Gl.glVertex3d(this.x, this.y + br[0], this.z + br[1]);
+                Gl.glTexCoord2f(pixelTextureConvertX, 0f); Gl.glVertex3d(this.x, this.y + tr[0], this.z + tr[1]);
                 Gl.glEnd();
 
                 Gl.glDisable(Gl.GL_TEXTURE_2D);
