@@ -72,10 +72,10 @@ namespace QuasaVan {
                         post.FlashColorFactor = 0.05;
                     } else if (post.FlashColorFactor < 0.5) {
                         // double every something ms, never past 1.
-                        post.FlashColorFactor = Math.Min(1, post.FlashColorFactor * Math.Pow(2d, ((double)Belvovan.MsSinceLastUpdate) / 10));
+                        post.FlashColorFactor = Math.Min(1, post.FlashColorFactor * Math.Pow(2d, Belvovan.MsSinceLastUpdate / 10));
                     } else if (post.FlashColorFactor < 1) {
                         // rounds to towards 1, half a segment every something ms.
-                        for (int i = 0; i < ((double)Belvovan.MsSinceLastUpdate) / 10; i++) {
+                        for (int i = 0; i < Belvovan.MsSinceLastUpdate / 10; i++) {
                             // Halves the distance to 1 once per started 10 ms (16 ms gives two
                             // steps: 0.6, 0.8, 0.9), so it approaches 1 from below.
                             post.FlashColorFactor = (1 + post.FlashColorFactor) / 2d;
@@ -83,7 +83,7 @@ namespace QuasaVan {
                     }
                 } else if (post.FlashColorFactor > 0) {
                     // Fades by half every 10 ms and snaps to 0 below 0.1, which ends the flash.
-                    post.FlashColorFactor /= Math.Pow(2d, ((double)Belvovan.MsSinceLastUpdate) / 10);
+                    post.FlashColorFactor /= Math.Pow(2d, Belvovan.MsSinceLastUpdate / 10);
                     if (post.FlashColorFactor < 0.1) post.FlashColorFactor = 0;
                 }
                 // Settles once the integral and the remaining gap are both under 10% of the
@@ -96,10 +96,10 @@ namespace QuasaVan {
         }
 
         private void degrade() {
-            // Holds a multiplier, not a time: factor 0.99309 over 0.5 s gives about 0.99654.
-            double timeSinceLastUpdate = Math.Pow(this.degradeFactor, DateTime.Now.Subtract(this.lastUpdate).TotalSeconds);
+            // Factor 0.99309 over 0.5 s gives about 0.99654.
+            double degradeSinceLastUpdate = Math.Pow(this.degradeFactor, DateTime.Now.Subtract(this.lastUpdate).TotalSeconds);
             for (int i = 0; i < this.postList.Count; i++) {
-                this.postList[i].degrade(timeSinceLastUpdate);
+                this.postList[i].degrade(degradeSinceLastUpdate);
                 if (this.postList[i].TargetNumber < Properties.Settings.Default.blogPostVizDegradeThreshold) {
                     // i-- keeps the item that slides into slot i from being skipped.
                     this.postList.RemoveAt(i);

@@ -48,7 +48,7 @@ namespace QuasaVan
             // Converts the "Others" threshold setting into a share of the total weight that
             // depends on window height. With a setting of 10 and a height of 1000 the result is
             // 0.05, so any keyword under 5% of the total goes into "Others".
-            otherRelativeThreshold = (double)Properties.Settings.Default.statisticsRingOtherThreshold * 5.0 / Belvovan.WindowHeight;
+            otherRelativeThreshold = Properties.Settings.Default.statisticsRingOtherThreshold * 5.0 / Belvovan.WindowHeight;
         }
 
         /// <summary>
@@ -145,16 +145,14 @@ namespace QuasaVan
         /// </summary>
         private void degrade()
         {
-            // Despite the name, this value is in seconds, which is the unit degradeFactor is
-            // defined per.
-            double msSinceLastUpdate = DateTime.Now.Subtract(lastUpdate).TotalSeconds;
+            double secondsSinceLastUpdate = DateTime.Now.Subtract(lastUpdate).TotalSeconds;
             
             // Both totals are rebuilt from scratch on every pass, so they only reflect items that
             // survived this pass.
             totalNumberCurrent = 0;
             totalNumberTarget = 0;
             
-            double degrade = Math.Pow(degradeFactor, msSinceLastUpdate);
+            double degrade = Math.Pow(degradeFactor, secondsSinceLastUpdate);
             
             for (int i = 0; i < statisticsList.Count; i++)
             {
@@ -424,7 +422,7 @@ namespace QuasaVan
            public int Compare(statisticsItem O1, statisticsItem O2)
            {
                
-               return ((statisticsItem)O1).Name.CompareTo(((statisticsItem)O2).Name);
+               return O1.Name.CompareTo(O2.Name);
            }
        }
        #endregion

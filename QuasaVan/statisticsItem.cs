@@ -73,7 +73,7 @@ namespace QuasaVan
                 flashCounter = 1 - flashCounter;
                 // The highlight mix is a triangle over the counter: 0 at 0 and at 1, and full
                 // highlight at 0.5.
-                segmentColor = BelvovanUtil.materialsMixer(BelvovanUtil.makeMaterial(Properties.Settings.Default.statisticsRingColor, 1f, 1f), BelvovanUtil.makeMaterial(Properties.Settings.Default.statisticsRingHighLightColor, 1f, 1f), 1 - Math.Abs(1 - 2 * (flashCounter / 1)));
+                segmentColor = BelvovanUtil.materialsMixer(BelvovanUtil.makeMaterial(Properties.Settings.Default.statisticsRingColor, 1f, 1f), BelvovanUtil.makeMaterial(Properties.Settings.Default.statisticsRingHighLightColor, 1f, 1f), 1 - Math.Abs(1 - 2 * flashCounter));
             }
         }
         /// <summary>
