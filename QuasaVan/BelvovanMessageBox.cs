@@ -63,7 +63,7 @@ namespace QuasaVan
 
         public BelvovanMessageBox(float width, VAlign valign, HAlign halign)
         {
-            this.actualWidth = width; ;
+            this.actualWidth = width;
             this.valign = valign;
             this.halign = halign;
             g = Graphics.FromHwnd(IntPtr.Zero);

@@ -69,8 +69,8 @@ namespace QuasaVan
             // share of the texture is sampled.
             pixelWidth = BelvovanUtil.roundTo2PowerX(inBitmap.Width);
             pixelHeight = BelvovanUtil.roundTo2PowerX(inBitmap.Height);
-            texPartX = (float)((float)inBitmap.Width / (float)pixelWidth);
-            texPartY = (float)((float)inBitmap.Height / (float)pixelHeight);
+            texPartX = (float)inBitmap.Width / pixelWidth;
+            texPartY = (float)inBitmap.Height / pixelHeight;
 
             // The padded bitmap keeps the source in its top-left corner, which is why the quad
             // maps texture coordinates from 0 up to texPartX/texPartY.
@@ -193,14 +193,14 @@ namespace QuasaVan
         {
             get
             {
-                return (float)(inBitmap.Width);
+                return inBitmap.Width;
             }
         }
         public float Height
         {
             get
             {
-                return (float)(inBitmap.Height);
+                return inBitmap.Height;
             }
         }
 

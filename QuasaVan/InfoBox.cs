@@ -587,7 +587,7 @@ namespace QuasaVan
                 // The connector line starts at the middle of the coordinate row's value. The code
                 // uses yLatLong without checking it, so this relies on xyz being set only together
                 // with a latitude and longitude.
-                double yTop = (double)(yLatLong + textHeightSmall + ((float)textHeightLarge) * 0.5) * Belvovan.PixelMappingScale * rotCos;
+                double yTop = (double)(yLatLong + textHeightSmall + textHeightLarge * 0.5) * Belvovan.PixelMappingScale * rotCos;
                 double[] rotatedXYZ = BelvovanUtil.xyzAfterEarthSpin(xyz);
 
                 Gl.glBegin(Gl.GL_LINES);

@@ -150,7 +150,7 @@ namespace QuasaVan
             // bufferLength 20, displayLength 10 and 26 items it is (26 - 10) / 20 = 0.8. Above 0.8
             // the scroll speeds up, below 0.2 it slows down, and between the two currentV is left
             // unchanged.
-            bufferFillRate = (float)(titleList.Count - displayLength) / (float)bufferLength;
+            bufferFillRate = (float)(titleList.Count - displayLength) / bufferLength;
             // This is the change in fill rate per millisecond. A buffer that is filling adds to
             // the speed-up, and one that is draining adds to the slow-down.
             fillRateSpeed = (bufferFillRate - previousBufferFillRate) / (float)(Belvovan.MsSinceLastUpdate);
@@ -272,7 +272,7 @@ namespace QuasaVan
 
             // Once the visible window would run past the bottom of the bitmap, everything is
             // redrawn from row 0 and yOffset is pulled back to listOffset.
-            if (yOffset * rowHeight + actualHeight > pixelHeight + 0.0f*rowHeight)
+            if (yOffset * rowHeight + actualHeight > pixelHeight)
             {
                 renderEntireTexture();
             }
@@ -429,7 +429,7 @@ namespace QuasaVan
                 // The visible window starts yOffset rows down the bitmap. The width and height
                 // ratios are needed because the bitmap is sized by roundTo2PowerX and text fills
                 // only part of it.
-                double yTexCoord = ((float)yOffset) * rowHeight / (float)pixelHeight;
+                double yTexCoord = yOffset * rowHeight / pixelHeight;
                 double textTexWidth = actualWidth / pixelWidth;
                 double textTexHeight = actualHeight / pixelHeight;
 
@@ -450,9 +450,9 @@ namespace QuasaVan
 
                     // Rows added by addTitle start from (int)yOffset, so the highlighted row's
                     // texture coordinate uses the truncated offset too.
-                    double ySelectedTexCoord = ((int)yOffset) * rowHeight / (float)pixelHeight;
-                    double selectedTexCoordBase = ((double)activeSlot) / (double)displayLength * textTexHeight + ySelectedTexCoord;
-                    double selectedTexCoordTop = ((double)(activeSlot + 1)) / (double)displayLength * textTexHeight + ySelectedTexCoord;
+                    double ySelectedTexCoord = ((int)yOffset) * rowHeight / pixelHeight;
+                    double selectedTexCoordBase = ((double)activeSlot) / displayLength * textTexHeight + ySelectedTexCoord;
+                    double selectedTexCoordTop = ((double)(activeSlot + 1)) / displayLength * textTexHeight + ySelectedTexCoord;
 
                     Gl.glBegin(Gl.GL_QUAD_STRIP);
                     Gl.glColor4fv(BelvovanUtil.makeMaterial(Settings.Default.titleScrollActiveColor, (float)highlight, 1f));
