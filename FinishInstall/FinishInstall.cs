@@ -21,7 +21,7 @@ namespace FinishInstall
                 string windowsSystemPath = Environment.GetFolderPath(Environment.SpecialFolder.System);
 
                 //Runs if the screensaver is to be installed.
-                if (args[0].ToString() == "Install")
+                if (args[0] == "Install")
                 {
                     //Renaming files if the phisical executables already exist.
                     if (File.Exists(windowsSystemPath + "\\Belvovan Screensaver.exe"))
@@ -45,7 +45,7 @@ namespace FinishInstall
                     if (args.Length > 1)
                     {                        
                         //Remove "*" which is the first character it recieves.
-                        string serial = args[1].ToString().Substring(1);
+                        string serial = args[1].Substring(1);
                         //Creates the directory that the config will be put in if it does not exist.
                         string configPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\QuasaVan";
                         // CreateDirectory also succeeds when the folder exists, so this check only
@@ -64,7 +64,7 @@ namespace FinishInstall
                         // The install path is joined directly to file names, so it is expected to
                         // end with a backslash; without one, the names are appended to the last
                         // folder name.
-                        string installPath = args[5].ToString();
+                        string installPath = args[5];
                         //Removing banner file from install path.
                         if (Directory.Exists(installPath))
                         {
@@ -96,7 +96,7 @@ namespace FinishInstall
                 }
 
                 //Runs if the screensaver is to be uninstalled.
-                else if (args[0].ToString() == "Uninstall")
+                else if (args[0] == "Uninstall")
                 {
                     //Removing the screensaver from system.
                     File.Delete(windowsSystemPath + "\\Belvovan Screensaver.scr");

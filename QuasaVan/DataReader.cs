@@ -29,7 +29,7 @@ namespace QuasaVan
         /// Grows by msTillNewTry after each refused download that brings no new address, so retries
         /// back off as 60 s, 120 s, 180 s; reset to one minute once a new address arrives.
         /// </summary>
-        private int currentMsTillNewTry = 1000 * 60; // wait a minute before loading data again
+        private int currentMsTillNewTry = msTillNewTry; // wait a minute before loading data again
         private int postCountTarget;
         private int postCountCurrent;
         private int postCountPrevious;
@@ -70,20 +70,20 @@ namespace QuasaVan
         public Queue getBlogPosts()
         {
             Queue q = new Queue();
-            TimeSpan sinceTimerPeroid;
+            TimeSpan sinceTimerPeriod;
             TimeSpan previousTimeSpan;
             double distributingPeriod;
             int itemIndex;
             DateTime currentTime = DateTime.Now;
 
-            sinceTimerPeroid = currentTime.Subtract(this.lastGetTime);
+            sinceTimerPeriod = currentTime.Subtract(this.lastGetTime);
             
             // If endOfQueueTime is still default or earlier than lastGetTime, this span is zero or
             // negative: the queue is overdue and all of it is released.
             previousTimeSpan = this.endOfQueueTime.Subtract(this.lastGetTime);
             // Capped at 1 so a long gap between calls releases at most the whole pending list,
             // never more.
-            distributingPeriod = previousTimeSpan.TotalMilliseconds <= 0 ? 1 : Math.Min(1, sinceTimerPeroid.TotalMilliseconds / 
+            distributingPeriod = previousTimeSpan.TotalMilliseconds <= 0 ? 1 : Math.Min(1, sinceTimerPeriod.TotalMilliseconds / 
                 previousTimeSpan.TotalMilliseconds); // do not send too quickly
             
             lock (this.blogPostQueue)

@@ -53,14 +53,12 @@ namespace QuasaVan
 
         private int msToNextFullDay() {
             DateTime now = DateTime.Now;
-            int sendInMs = 86400000 - (((now.Hour * 60 + now.Minute) * 60 + now.Second) * 1000 + now.Millisecond);
-            return sendInMs;
+            return 86400000 - (((now.Hour * 60 + now.Minute) * 60 + now.Second) * 1000 + now.Millisecond);
         }
 
         private int msToNextFullHour() {
             DateTime now = DateTime.Now;
-            int sendInMs = msTillNewLoadData - ((now.Minute * 60 + now.Second) * 1000 + now.Millisecond);
-            return sendInMs;
+            return msTillNewLoadData - ((now.Minute * 60 + now.Second) * 1000 + now.Millisecond);
         }
 
         private void changeDay(object state) {
@@ -81,8 +79,8 @@ namespace QuasaVan
                 // The old zip is deleted first so that a failed download cannot leave a stale
                 // archive to be extracted.
                 File.Delete(Belvovan.dataFolder + "\\" + statFileName + ".zip");
-                WebClient Client = new WebClient();
-                Client.DownloadFile(s3url, Belvovan.dataFolder + "\\" + statFileName + ".zip");
+                WebClient client = new WebClient();
+                client.DownloadFile(s3url, Belvovan.dataFolder + "\\" + statFileName + ".zip");
 
                 using (Ionic.Zip.ZipFile z = Ionic.Zip.ZipFile.Read(Belvovan.dataFolder + "\\" + statFileName + ".zip"))
                 {
@@ -204,11 +202,11 @@ namespace QuasaVan
                 for (int i = 0; i < 28; i++) {
                     if ((((i + startIndex + 1) >= 0) && ((i + startIndex + 1) < statListDay.Count)))
                     {
-                        days.setValueOfBar(i, (float)statListDay[i + startIndex + 1].HowMany);
+                        days.setValueOfBar(i, statListDay[i + startIndex + 1].HowMany);
                     }
                     else if ((i == 27) && firstLoad && (days.getValueOfBar(i-1) != null)) {
-                        days.setValueOfBar(i, (float)((float)days.getValueOfBar(i - 1) 
-                            * (float)DateTime.Now.ToUniversalTime().Hour/24));
+                        days.setValueOfBar(i, (float)days.getValueOfBar(i - 1) 
+                            * DateTime.Now.ToUniversalTime().Hour/24);
                     }
                 }
             }
@@ -219,7 +217,7 @@ namespace QuasaVan
                 for (int i = 0; i < 24; i++) {
                     if ((((i + startIndex + 1) >= 0) && ((i + startIndex + 1) < statListHour.Count)))
                     {
-                        hours.setValueOfBar(i, (float)statListHour[i + startIndex + 1].HowMany);
+                        hours.setValueOfBar(i, statListHour[i + startIndex + 1].HowMany);
                     }
                     else if ((i == 23) && firstLoad && (hours.getValueOfBar(i - 1) != null)) {
                         // The same estimate is used for the current hour; 60 posts at minute 15
