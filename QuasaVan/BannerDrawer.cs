@@ -44,8 +44,8 @@ namespace QuasaVan
             {
                 WebRequest req = WebRequest.Create(s3url);
                 WebResponse res = req.GetResponse();
-                Stream ReceiveStream = res.GetResponseStream();
-                r = new XmlTextReader(ReceiveStream);
+                Stream receiveStream = res.GetResponseStream();
+                r = new XmlTextReader(receiveStream);
                 r.XmlResolver = null;
                 while (r.Read())
                 {

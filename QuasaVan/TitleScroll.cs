@@ -143,7 +143,7 @@ namespace QuasaVan
 
         public void update()
         {
-            float msdiv = ((float)Belvovan.MsSinceLastUpdate) / 1000f;
+            float secondsSinceLastUpdate = ((float)Belvovan.MsSinceLastUpdate) / 1000f;
             
             previousBufferFillRate = bufferFillRate;
             // This is how full the buffer is beyond the visible rows. For example, with
@@ -162,7 +162,7 @@ namespace QuasaVan
                     // While the mouse is held down, the speed decays by a factor of 0.001 per
                     // second (about 0.03 after half a second). It snaps to 0 below 0.1 so the list
                     // actually stops.
-                    slowingV *= (float)Math.Pow(0.001, msdiv);
+                    slowingV *= (float)Math.Pow(0.001, secondsSinceLastUpdate);
                     if (slowingV < 0.1)
                     {
                         slowingV = 0;
@@ -175,7 +175,7 @@ namespace QuasaVan
                     float minV = Math.Min(currentV, Settings.Default.titleScrollMouseOverSpeed);
                     if (slowingV < minV)
                     {
-                        slowingV += msdiv * 1f;
+                        slowingV += secondsSinceLastUpdate * 1f;
                         if (slowingV > minV)
                         {
                             slowingV = minV;
@@ -185,7 +185,7 @@ namespace QuasaVan
                     {
                         // Above the target, the speed decays by a factor of 0.01 per second. Below
                         // it, the speed climbs linearly at 1 row per second squared.
-                        slowingV *= (float)Math.Pow(0.01, msdiv);
+                        slowingV *= (float)Math.Pow(0.01, secondsSinceLastUpdate);
                         if (slowingV < minV)
                         {
                             slowingV = minV;
@@ -199,7 +199,7 @@ namespace QuasaVan
                 // per second until it reaches currentV.
                 if (slowingV < 1)
                 {
-                    slowingV += msdiv * 1f;
+                    slowingV += secondsSinceLastUpdate * 1f;
                     if (slowingV > 1)
                     {
                         slowingV = 1;
@@ -207,7 +207,7 @@ namespace QuasaVan
                 }
                 else
                 {
-                    slowingV *= (float)Math.Pow(3, msdiv);
+                    slowingV *= (float)Math.Pow(3, secondsSinceLastUpdate);
                     if (slowingV > currentV)
                     {
                         slowingV = currentV;
@@ -226,7 +226,7 @@ namespace QuasaVan
                         // raised linearly first.
                         if (currentV < 0.1f)
                         {
-                            currentV += msdiv * 1f;
+                            currentV += secondsSinceLastUpdate * 1f;
                         }
                         else
                         {
